@@ -8,10 +8,9 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Microsoft.Maui.Networking;
-using Plugin.MauiMtAdmob;
+using Plugin.MauiMTAdmob;
 using DradeBex.Classes;
 using DradeBex.Models;
-using DradeBex.Resources.Strings;
 using DradeBex.Views.Modals;
 
 namespace DradeBex.Views.Parts;

@@ -1,0 +1,34 @@
+// Stand-in for Plugin.InAppBilling (the store's billing service, not served here). It answers unpaid: it holds no
+// purchase unless a test's own call puts one into Subscriptions.
+namespace Plugin.InAppBilling;
+
+public enum ItemType
+{
+    InAppPurchase,
+    Subscription
+}
+
+public class InAppBillingPurchase
+{
+}
+
+public class InAppBillingImplementation
+{
+    /// <summary>The store's record of the user's subscriptions; only tests fill it.</summary>
+    public List<InAppBillingPurchase> Subscriptions { get; } = new();
+
+    public Task<bool> ConnectAsync() => Task.FromResult(true);
+
+    public Task DisconnectAsync() => Task.CompletedTask;
+
+    public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType)
+    {
+        IEnumerable<InAppBillingPurchase> purchases = itemType == ItemType.Subscription ? Subscriptions.ToList() : new();
+        return Task.FromResult(purchases);
+    }
+}
+
+public static class CrossInAppBilling
+{
+    public static InAppBillingImplementation Current { get; } = new();
+}
