@@ -56,7 +56,7 @@ namespace DradeBex.Classes
             try
             {
                 // Api call to gpt-3.5-turbo model
-                var response = await _client.PostAsync("https://api.openai.com/v1/chat/completions", jsonContent);
+                var response = await _client.PostAsync(Globals.OpenAIBaseUrl + "/v1/chat/completions", jsonContent);
                 if (response.IsSuccessStatusCode)
                 {
                     var responseContent = await response.Content.ReadAsStringAsync();
@@ -121,7 +121,7 @@ namespace DradeBex.Classes
             try
             {
                 // Api call to gpt-3.5-turbo model
-                var response = await _client.PostAsync("https://api.openai.com/v1/chat/completions", jsonContent);
+                var response = await _client.PostAsync(Globals.OpenAIBaseUrl + "/v1/chat/completions", jsonContent);
                 if (response.IsSuccessStatusCode)
                 {
                     var responseContent = await response.Content.ReadAsStringAsync();
@@ -174,7 +174,7 @@ namespace DradeBex.Classes
             try
             {
                 // Api call to gpt-3.5-turbo model
-                var response = await _client.PostAsync("https://api.openai.com/v1/chat/completions", jsonContent);
+                var response = await _client.PostAsync(Globals.OpenAIBaseUrl + "/v1/chat/completions", jsonContent);
                 if (response.IsSuccessStatusCode)
                 {
                     var responseContent = await response.Content.ReadAsStringAsync();

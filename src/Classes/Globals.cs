@@ -77,6 +77,9 @@ namespace DradeBex.Classes
             set { Preferences.Set("name", value); }
         }
 
+        // The OpenAI web API's address; the setting OPENAI_BASE_URL points it elsewhere, such as a local stand-in.
+        public static string OpenAIBaseUrl => Environment.GetEnvironmentVariable("OPENAI_BASE_URL") ?? "https://api.openai.com";
+
         public static Ads AdsInterstitials = new Ads("YOUR_ADMOB_INTERSTITIAL_AD_UNIT_ID", 50);
 
         public static bool IsButtonDisabled = false;

@@ -38,7 +38,7 @@ namespace DradeBex.Classes
             try
             {
                 // Api call to the image generation endpoint
-                var response = await _client.PostAsync("https://api.openai.com/v1/images/generations", jsonContent);
+                var response = await _client.PostAsync(Globals.OpenAIBaseUrl + "/v1/images/generations", jsonContent);
                 if (response.IsSuccessStatusCode)
                 {
                     var responseContent = await response.Content.ReadAsStringAsync();

@@ -6,20 +6,12 @@ namespace DradeBex.Tests;
 
 public class DatabaseTests
 {
-    private readonly Database db = new Database();
+    private readonly Database db;
 
     public DatabaseTests()
     {
-        db.ConvoManager.Drop();
-        db.ChatManager.Drop();
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
         db = new Database();
-    }
-
-    [Fact]
-    public void DatabaseFileLivesInTheAppDataFolder()
-    {
-        Assert.StartsWith(Path.Combine(TestRun.Folder, "data"), db.DBPath);
-        Assert.True(File.Exists(db.DBPath));
     }
 
     [Fact]

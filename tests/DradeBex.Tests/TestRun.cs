@@ -6,15 +6,25 @@ using Xunit;
 
 namespace DradeBex.Tests;
 
-/// <summary>Points the app data folder and the home folder at temporary ones for the whole run.</summary>
+/// <summary>
+/// Points the home folder at a temporary one for the whole run (each test gives the app data
+/// folder one of its own inside it, through XDG_DATA_HOME), and starts
+/// the AI stand-in on a loopback port, where OPENAI_BASE_URL points the app.
+/// </summary>
 internal static class TestRun
 {
     public static string Folder { get; } = Directory.CreateTempSubdirectory("dradebex-tests-").FullName;
 
+    public static string AiServerUrl { get; private set; }
+
     [ModuleInitializer]
     internal static void Start()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, "data"));
         Environment.SetEnvironmentVariable("HOME", Path.Combine(Folder, "home"));
+
+        var server = AiServer.AiServerApp.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
+        server.StartAsync().GetAwaiter().GetResult();
+        AiServerUrl = server.Urls.First();
+        Environment.SetEnvironmentVariable("OPENAI_BASE_URL", AiServerUrl);
     }
 }

@@ -128,7 +128,6 @@ namespace DradeBex.Views.Pages
                     builder.OpenElement(24, "li");
                     builder.OpenElement(25, "a");
                     builder.AddAttribute(26, "class", "dropdown-item");
-                    builder.AddAttribute(27, "href", "#");
                     // The lambda captures this iteration's chat, so each Delete entry acts on its
                     // own chat.
                     builder.AddAttribute(28, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DeleteChat(chat)));

@@ -73,7 +73,7 @@ namespace DradeBex.Views.Pages
         }
         [Parameter]
         public string Topic { get; set; }
-        protected override void OnInitialized()
+        protected override void OnParametersSet()
         {          
             // Values other than the four known topics leave the defaults, so the chat tab shows.
             switch (Topic)

@@ -15,7 +15,7 @@ namespace DradeBex.Views.Parts;
 /// Top bar that shows the credit count, opens the reward popup when the count is tapped, and
 /// toggles the side menu.
 /// </summary>
-public class TopBar : ComponentBase
+public class TopBar : ComponentBase, IDisposable
 {
     [Inject] Database Db { get; set; }
     [Inject] NavigationManager Navigation { get; set; }
@@ -76,8 +76,12 @@ public class TopBar : ComponentBase
     
     private void Globals_CreditsChanged()
     {
-        Credits = Globals.Credits;
+        // The change may come from another page's thread, so the count is set on this bar's own.
+        InvokeAsync(() => Credits = Globals.Credits);
     }
+
+    // A top bar that is gone no longer follows the credits.
+    public void Dispose() => Globals.CreditsChanged -= Globals_CreditsChanged;
     
     void WatchRewardAd()
     {

@@ -1,0 +1,55 @@
+using Bunit;
+using DradeBex.Classes;
+using DradeBex.Models;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace DradeBex.Tests;
+
+/// <summary>
+/// The app as a host starts it, on a new install: a fresh app data folder, the app's own start,
+/// and Main rendered at a path. It keeps what the app writes to the console, where toasts go.
+/// </summary>
+internal sealed class AppHost : IDisposable
+{
+    private readonly StringWriter console = new();
+    private readonly TextWriter originalConsole = System.Console.Out;
+
+    public BunitContext Context { get; } = new();
+    public IRenderedComponent<Main> Main { get; }
+
+    public AppHost(string path, bool rateUsAllowed = false)
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+        System.Console.SetOut(console);
+        Context.JSInterop.Mode = JSRuntimeMode.Loose;
+        MauiProgram.Start(Context.Services);
+        Globals.NeverShowAgain = !rateUsAllowed;
+        Globals.ChatId = 0;
+        Main = Context.Render<Main>();
+        Navigate(path);
+    }
+
+    public Database Db => Context.Services.GetRequiredService<Database>();
+
+    public string Output => console.ToString();
+
+    public NavigationManager Navigation => Context.Services.GetRequiredService<NavigationManager>();
+
+    public void Navigate(string path) => Main.InvokeAsync(() => Navigation.NavigateTo(path));
+
+    /// <summary>Types into the box and sends it, as the form's Enter does.</summary>
+    public void Send(string boxSelector, string text)
+    {
+        Main.Find(boxSelector).Change(text);
+        Main.Find(boxSelector).Closest("form").Submit();
+    }
+
+    public string[] Bubbles(string speakerClass) => Main.FindAll("." + speakerClass + " .bubble-text").Select(b => b.TextContent).ToArray();
+
+    public void Dispose()
+    {
+        Context.Dispose();
+        System.Console.SetOut(originalConsole);
+    }
+}

@@ -1,0 +1,52 @@
+using Bunit;
+using DradeBex.Classes;
+using Xunit;
+
+namespace DradeBex.Tests;
+
+public class TopBarTests
+{
+    [Fact]
+    public void CreditCountFollowsEveryChange()
+    {
+        using var app = new AppHost("/home/chat");
+        Globals.Credits = 7;
+        app.Main.WaitForAssertion(() => Assert.Equal("7", app.Main.Find(".credit-btn").TextContent));
+    }
+
+    [Fact]
+    public void SideMenuOpensClosesAndHomeGoesToTheChatTab()
+    {
+        using var app = new AppHost("/home/task");
+        app.Main.FindAll(".top-sec li")[2].Click();
+        app.Main.Find(".navbar-nav.ml-auto li").Click();
+        Assert.NotNull(app.Main.Find(".sidenav"));
+        app.Main.Find(".overlay").Click();
+        Assert.Empty(app.Main.FindAll(".sidenav"));
+
+        app.Main.Find(".navbar-nav.ml-auto li").Click();
+        app.Main.FindAll(".sideLink").Single(l => l.TextContent.Contains("Home")).Click();
+        Assert.EndsWith("/home/chat", app.Navigation.Uri);
+        Assert.Equal("selected", app.Main.FindAll(".top-sec li")[0].ClassName);
+        Assert.NotNull(app.Main.Find("#question"));
+        Assert.Empty(app.Main.FindAll(".sidenav"));
+    }
+
+    [Fact]
+    public void NewChatMakesTheNextQuestionStartTheNextChat()
+    {
+        using var app = new AppHost("/home/chat");
+        app.Send("#question", "In the first chat");
+        app.Main.WaitForAssertion(() => Assert.Single(app.Bubbles("ai-bubble")));
+
+        app.Main.Find(".navbar-nav.ml-auto li").Click();
+        app.Main.FindAll(".sideLink").Single(l => l.TextContent.Contains("New Chat")).Click();
+        Assert.Equal(0, Globals.ChatId);
+        app.Send("#question", "In the second chat");
+        app.Main.WaitForAssertion(() => Assert.Equal(new[] { "In the second chat" }, app.Bubbles("me-bubble")));
+
+        var second = app.Db.ChatManager.GetIdByTopicName("chat_2");
+        Assert.Equal(second, Globals.ChatId);
+        Assert.Equal(2, app.Db.ConvoManager.GetConversationbyChatId(second).Count);
+    }
+}
