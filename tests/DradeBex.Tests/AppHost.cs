@@ -3,6 +3,7 @@ using DradeBex.Classes;
 using DradeBex.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Xunit;
 
 namespace DradeBex.Tests;
 
@@ -36,13 +37,28 @@ internal sealed class AppHost : IDisposable
 
     public NavigationManager Navigation => Context.Services.GetRequiredService<NavigationManager>();
 
-    public void Navigate(string path) => Main.InvokeAsync(() => Navigation.NavigateTo(path));
+    public void Navigate(string path) => Main.InvokeAsync(() => Navigation.NavigateTo(path)).Wait();
+
+    /// <summary>Waits until the app has done what it was doing, so the next tap is handled at once.</summary>
+    public void Idle() => Main.InvokeAsync(() => { }).Wait();
 
     /// <summary>Types into the box and sends it, as the form's Enter does.</summary>
     public void Send(string boxSelector, string text)
     {
         Main.Find(boxSelector).Change(text);
         Main.Find(boxSelector).Closest("form").Submit();
+        Idle();
+    }
+
+    /// <summary>Waits until count replies show and none is pending, the spinner hidden.</summary>
+    public void WaitForReplies(int count)
+    {
+        Main.WaitForAssertion(() =>
+        {
+            Assert.Equal(count, Bubbles("ai-bubble").Length);
+            Assert.True(Main.Find(".spinner").HasAttribute("hidden"));
+        }, TimeSpan.FromSeconds(5));
+        Idle();
     }
 
     public string[] Bubbles(string speakerClass) => Main.FindAll("." + speakerClass + " .bubble-text").Select(b => b.TextContent).ToArray();

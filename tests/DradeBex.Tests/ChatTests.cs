@@ -14,13 +14,13 @@ public class ChatTests
         Assert.Equal("15", app.Main.Find(".credit-btn").TextContent);
 
         app.Send("#question", "What is the capital of France?");
-        app.Main.WaitForAssertion(() => Assert.Single(app.Bubbles("ai-bubble")));
+        app.WaitForReplies(1);
         Assert.Equal(new[] { "me-bubble", "ai-bubble" }, app.Main.FindAll(".bubble").Select(b => b.ClassList[1]));
         Assert.Equal("Messages received: 1. You said: What is the capital of France?", app.Bubbles("ai-bubble")[0]);
         Assert.Equal("14", app.Main.Find(".credit-btn").TextContent);
 
         app.Send("#question", "And of Spain?");
-        app.Main.WaitForAssertion(() => Assert.Equal(2, app.Bubbles("ai-bubble").Length));
+        app.WaitForReplies(2);
         Assert.Equal("Messages received: 3. You said: And of Spain?", app.Bubbles("ai-bubble")[1]);
         Assert.Equal("13", app.Main.Find(".credit-btn").TextContent);
 
@@ -47,7 +47,7 @@ public class ChatTests
     {
         using var app = new AppHost("/home/chat");
         app.Send("#question", "Keep this question");
-        app.Main.WaitForAssertion(() => Assert.Single(app.Bubbles("ai-bubble")));
+        app.WaitForReplies(1);
 
         app.Main.Find(".ai-bubble li").Click();
         Assert.Empty(app.Bubbles("ai-bubble"));
@@ -74,7 +74,7 @@ public class ChatTests
         app.Db.ChatManager.Insert(new ChatManager.Chat { Topic = "chat_7" });
 
         app.Send("#question", "Start again");
-        app.Main.WaitForAssertion(() => Assert.Single(app.Bubbles("ai-bubble")));
+        app.WaitForReplies(1);
         Assert.Equal(new[] { "chat_7", "chat_8" }, app.Db.ChatManager.GetAll().Select(c => c.Topic));
         Assert.Equal(app.Db.ChatManager.GetIdByTopicName("chat_8"), Globals.ChatId);
     }

@@ -9,7 +9,7 @@ public class HistoryTests
     private static void Ask(AppHost app, string question, int replies)
     {
         app.Send("#question", question);
-        app.Main.WaitForAssertion(() => Assert.Equal(replies, app.Bubbles("ai-bubble").Length));
+        app.WaitForReplies(replies);
     }
 
     private static void Menu(AppHost app, string entry)

@@ -37,13 +37,14 @@ public class TopBarTests
     {
         using var app = new AppHost("/home/chat");
         app.Send("#question", "In the first chat");
-        app.Main.WaitForAssertion(() => Assert.Single(app.Bubbles("ai-bubble")));
+        app.WaitForReplies(1);
 
         app.Main.Find(".navbar-nav.ml-auto li").Click();
         app.Main.FindAll(".sideLink").Single(l => l.TextContent.Contains("New Chat")).Click();
         Assert.Equal(0, Globals.ChatId);
         app.Send("#question", "In the second chat");
-        app.Main.WaitForAssertion(() => Assert.Equal(new[] { "In the second chat" }, app.Bubbles("me-bubble")));
+        app.WaitForReplies(1);
+        Assert.Equal(new[] { "In the second chat" }, app.Bubbles("me-bubble"));
 
         var second = app.Db.ChatManager.GetIdByTopicName("chat_2");
         Assert.Equal(second, Globals.ChatId);

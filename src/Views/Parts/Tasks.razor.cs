@@ -212,6 +212,8 @@ public class Tasks : ComponentBase
     {
         ClearInput();
         CurrentTask = TaskList[taskIndex];
+        // A task done before in this list still holds its answers; this run starts without them.
+        CurrentTask.Answers.Clear();
         CurrentInputIndex = 0;
         if (CurrentTask.Requests.Count > 0)
         {

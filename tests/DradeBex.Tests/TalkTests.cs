@@ -1,0 +1,76 @@
+using Bunit;
+using DradeBex.Classes;
+using DradeBex.Platforms;
+using Xunit;
+
+namespace DradeBex.Tests;
+
+public class TalkTests
+{
+    private static AppHost StartWithSpeech(params string[] lines) => StartWithSpeechAt("/home/talk", lines);
+
+    private static AppHost StartWithSpeechAt(string path, params string[] lines)
+    {
+        var file = Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllLines(file, lines);
+        Environment.SetEnvironmentVariable("SPEECH_INPUT", file);
+        SpeechToText.SetDefault(new SpeechToTextImplementation());
+        return new AppHost(path);
+    }
+
+    [Fact]
+    public void TheMicHearsALineAndTheReplyIsShownAndSpoken()
+    {
+        using var app = StartWithSpeech("What is the weather like on Mars");
+        app.Main.Find(".mic-con-btn").Click();
+
+        app.Main.WaitForAssertion(() => Assert.Contains("[speech] Messages received: 2. You said: What is the weather like on Mars", app.Output), TimeSpan.FromSeconds(5));
+        Assert.Equal("Messages received: 2. You said: What is the weather like on Mars", app.Main.Find(".msg-con").TextContent.Trim());
+        app.Main.WaitForAssertion(() => Assert.DoesNotContain("ai-icon", app.Main.Find(".ai-con-btn").ClassName), TimeSpan.FromSeconds(5));
+        Assert.Equal(14, Globals.Credits);
+    }
+
+    [Fact]
+    public void TappingTheAIWhileItSpeaksStopsTheSpeech()
+    {
+        using var app = StartWithSpeech("Tell me a story about a brave little toaster who went on a long journey across the sea");
+        app.Main.Find(".mic-con-btn").Click();
+        app.Main.WaitForAssertion(() => Assert.Contains("ai-icon", app.Main.Find(".ai-con-btn").ClassName), TimeSpan.FromSeconds(10));
+
+        app.Main.Find(".ai-con-btn").Click();
+        app.Main.WaitForAssertion(() => Assert.Contains("[speech] stopped", app.Output));
+        Assert.DoesNotContain("ai-icon", app.Main.Find(".ai-con-btn").ClassName);
+    }
+
+    [Fact]
+    public void WithNothingToHearTheErrorIsToastedAndTheMicIsFreeAgain()
+    {
+        using var app = StartWithSpeech();
+        app.Main.Find(".mic-con-btn").Click();
+        app.Main.WaitForAssertion(() => Assert.Contains("[toast] Nothing was heard. Please try again.", app.Output));
+        Assert.DoesNotContain("mic-icon", app.Main.Find(".mic-con-btn").ClassName);
+
+        File.WriteAllLines(Environment.GetEnvironmentVariable("SPEECH_INPUT"), new[] { "Now I speak" });
+        app.Main.Find(".mic-con-btn").Click();
+        app.Main.WaitForAssertion(() => Assert.Contains("[speech] Messages received: 2. You said: Now I speak", app.Output), TimeSpan.FromSeconds(5));
+    }
+
+    [Fact]
+    public void TheMicOfEachQuestionBoxPutsWhatWasHeardIntoIt()
+    {
+        using var app = StartWithSpeechAt("/home/chat", "Heard in chat", "Heard in tasks", "Heard in people");
+        app.Main.Find(".mic-btn").Click();
+        app.Main.WaitForAssertion(() => Assert.Equal("Heard in chat", app.Main.Find("#question").GetAttribute("value")));
+
+        app.Navigate("/home/task");
+        app.Main.FindAll(".row.my-2").Single(r => r.TextContent.Contains("Create a secure password")).Click();
+        app.Main.Find("#btnListen").Click();
+        app.Main.WaitForAssertion(() => Assert.Equal("Heard in tasks", app.Main.Find("#input").GetAttribute("value")));
+
+        app.Navigate("/home/people");
+        app.Main.Find(".name-int").Change("Zoe");
+        app.Main.FindAll("button").Single(b => b.TextContent == "Save").Click();
+        app.Main.Find(".mic-btn").Click();
+        app.Main.WaitForAssertion(() => Assert.Equal("Heard in people", app.Main.Find("#question").GetAttribute("value")));
+    }
+}
