@@ -7,6 +7,8 @@ var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 MauiProgram.Start(builder.Services);
+// A phone's documents folder always exists; the app saves its pictures there.
+Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
 
 var app = builder.Build();
 app.UseStaticFiles(new StaticFileOptions

@@ -48,7 +48,10 @@ namespace DradeBex.Classes
                     var result = JsonConvert.DeserializeObject<dynamic>(responseContent);
                     string url = result.data[0].url;
 
-                    Globals.Credits -= Globals.IMAGE_COST;
+                    if (!Globals.IsSubscribed)
+                    {
+                        Globals.Credits -= Globals.IMAGE_COST;
+                    }
 
                     return url;
                 }

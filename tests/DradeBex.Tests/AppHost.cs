@@ -50,12 +50,12 @@ internal sealed class AppHost : IDisposable
         Idle();
     }
 
-    /// <summary>Waits until count replies show and none is pending, the spinner hidden.</summary>
-    public void WaitForReplies(int count)
+    /// <summary>Waits until count replies (AI bubbles, or others) show and none is pending, the spinner hidden.</summary>
+    public void WaitForReplies(int count, string replySelector = ".ai-bubble")
     {
         Main.WaitForAssertion(() =>
         {
-            Assert.Equal(count, Bubbles("ai-bubble").Length);
+            Assert.Equal(count, Main.FindAll(replySelector).Count);
             Assert.True(Main.Find(".spinner").HasAttribute("hidden"));
         }, TimeSpan.FromSeconds(5));
         Idle();

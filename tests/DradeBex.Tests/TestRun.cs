@@ -21,6 +21,8 @@ internal static class TestRun
     internal static void Start()
     {
         Environment.SetEnvironmentVariable("HOME", Path.Combine(Folder, "home"));
+        // As on a phone, the documents folder, where pictures are saved, exists.
+        Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
 
         var server = AiServer.AiServerApp.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
         server.StartAsync().GetAwaiter().GetResult();

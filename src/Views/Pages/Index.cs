@@ -12,7 +12,7 @@ using Blazored.Modal;
 namespace DradeBex.Views.Pages
 {
     /// <summary>
-    /// Home view with four tabs; the Topic route segment picks the tab shown first.
+    /// Home view with five tabs; the Topic route segment picks the tab shown first.
     /// </summary>
     [Route("/home/{Topic}")]
     public class Index : ComponentBase
@@ -30,7 +30,7 @@ namespace DradeBex.Views.Pages
         private IJSRuntime JSRuntime { get; set; }
 
         /// <summary>
-        /// Exactly one of these four flags is true at a time; every Show method sets all four so
+        /// Exactly one of these five flags is true at a time; every Show method sets all five so
         /// that rule holds.
         /// </summary>
         public bool showChat = true;
@@ -41,12 +41,15 @@ namespace DradeBex.Views.Pages
 
         public bool showTalk = false;
 
+        public bool showArt = false;
+
         public void ShowChat()
         {
             showTasks = false;
             showPeople = false;
             showChat = true;
             showTalk = false;
+            showArt = false;
         }
 
         public void ShowTasks()
@@ -55,6 +58,7 @@ namespace DradeBex.Views.Pages
             showPeople = false;
             showTasks = true;
             showTalk = false;
+            showArt = false;
         }
 
         public void ShowPeople()
@@ -63,6 +67,7 @@ namespace DradeBex.Views.Pages
             showTasks = false;
             showPeople = true;
             showTalk = false;
+            showArt = false;
         }
         public void ShowTalk()
         {
@@ -70,12 +75,21 @@ namespace DradeBex.Views.Pages
             showTasks = false;
             showPeople = false;
             showTalk = true;
+            showArt = false;
+        }
+        public void ShowArt()
+        {
+            showChat = false;
+            showTasks = false;
+            showPeople = false;
+            showTalk = false;
+            showArt = true;
         }
         [Parameter]
         public string Topic { get; set; }
         protected override void OnParametersSet()
         {          
-            // Values other than the four known topics leave the defaults, so the chat tab shows.
+            // Values other than the five known topics leave the defaults, so the chat tab shows.
             switch (Topic)
             {
                 case "chat":
@@ -96,6 +110,11 @@ namespace DradeBex.Views.Pages
                 case "people":
                     {
                         ShowPeople();
+                        break;
+                    }
+                case "art":
+                    {
+                        ShowArt();
                         break;
                     }
             }
@@ -124,6 +143,7 @@ namespace DradeBex.Views.Pages
             AddTab(builder, 7, ShowTasks, showTasks, "/images/Task.png");
             AddTab(builder, 8, ShowTalk, showTalk, "/images/Talk.png");
             AddTab(builder, 9, ShowPeople, showPeople, "/images/people.png");
+            AddTab(builder, 10, ShowArt, showArt, "/images/Art.png");
             builder.CloseElement();
             builder.CloseElement();
 
@@ -147,6 +167,11 @@ namespace DradeBex.Views.Pages
             if (showTalk)
             {
                 builder.OpenComponent<Talk>(28);
+                builder.CloseComponent();
+            }
+            if (showArt)
+            {
+                builder.OpenComponent<Art>(29);
                 builder.CloseComponent();
             }
         }
