@@ -173,8 +173,20 @@ namespace Microsoft.Maui.ApplicationModel.DataTransfer
         public ShareFile File { get; set; }
     }
 
+    public class ShareTextRequest
+    {
+        public string Title { get; set; }
+        public string Uri { get; set; }
+    }
+
     public class ShareImplementation
     {
+        public Task RequestAsync(ShareTextRequest request)
+        {
+            Console.WriteLine($"[share] {request.Title}: {request.Uri}");
+            return Task.CompletedTask;
+        }
+
         public Task RequestAsync(ShareFileRequest request)
         {
             Console.WriteLine($"[share] {request.Title}: {request.File.FullPath}");

@@ -3,12 +3,14 @@ using DradeBex.Classes;
 using DradeBex.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Plugin.MauiMTAdmob;
+using System.Reflection;
 using Xunit;
 
 namespace DradeBex.Tests;
 
 /// <summary>
-/// The app as a host starts it, on a new install: a fresh app data folder, the app's own start,
+/// The app as a host starts it, by default on a new install (a fresh app data folder): the app's own start,
 /// and Main rendered at a path. It keeps what the app writes to the console, where toasts go.
 /// </summary>
 internal sealed class AppHost : IDisposable
@@ -19,9 +21,16 @@ internal sealed class AppHost : IDisposable
     public BunitContext Context { get; } = new();
     public IRenderedComponent<Main> Main { get; }
 
-    public AppHost(string path, bool rateUsAllowed = false)
+    public AppHost(string path, bool rateUsAllowed = false, bool newInstall = true)
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+        if (newInstall)
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+        }
+        // A new run of the app: the ad service holds no reward handler of an earlier run, no button is held disabled.
+        typeof(MauiMTAdmobImplementation).GetField(nameof(MauiMTAdmobImplementation.OnUserEarnedReward), BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(CrossMauiMTAdmob.Current, null);
+        Globals.IsButtonDisabled = false;
         System.Console.SetOut(console);
         Context.JSInterop.Mode = JSRuntimeMode.Loose;
         MauiProgram.Start(Context.Services);

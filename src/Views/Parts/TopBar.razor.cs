@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.ApplicationModel.DataTransfer;
 using DradeBex.Classes;
 using DradeBex.Models;
 using DradeBex.Views.Modals;
@@ -136,8 +137,14 @@ public class TopBar : ComponentBase, IDisposable
         ToggleSettings();
         Launcher.OpenAsync(new Uri("https://play.google.com/store/apps/details?id=com.valtevia.aitalk"));
     }
-    public void ShareApp()
+    public async Task ShareApp()
     {
+        ToggleSettings();
+        await Share.Default.RequestAsync(new ShareTextRequest
+        {
+            Title = "Share AI ChatBuddy",
+            Uri = "https://play.google.com/store/apps/details?id=com.valtevia.aitalk"
+        });
     }
 
     /// <summary>
