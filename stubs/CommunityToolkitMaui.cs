@@ -3,8 +3,7 @@ namespace CommunityToolkit.Maui.Core
 {
     public enum ToastDuration
     {
-        Short,
-        Long
+        Short
     }
 }
 

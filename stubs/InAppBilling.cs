@@ -4,7 +4,6 @@ namespace Plugin.InAppBilling;
 
 public enum ItemType
 {
-    InAppPurchase,
     Subscription
 }
 
@@ -23,8 +22,7 @@ public class InAppBillingImplementation
 
     public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType)
     {
-        IEnumerable<InAppBillingPurchase> purchases = itemType == ItemType.Subscription ? Subscriptions.ToList() : new();
-        return Task.FromResult(purchases);
+        return Task.FromResult<IEnumerable<InAppBillingPurchase>>(Subscriptions.ToList());
     }
 }
 

@@ -58,7 +58,6 @@ namespace Microsoft.Maui.Networking
 {
     public enum NetworkAccess
     {
-        None,
         Internet
     }
 
@@ -125,7 +124,6 @@ namespace Microsoft.Maui.ApplicationModel
 {
     public enum PermissionStatus
     {
-        Denied,
         Granted
     }
 

@@ -10,7 +10,7 @@ public class AdsTests
     [Fact]
     public void AnInterstitialLoadsFirstShowsLaterAndNeverTwiceWithinTwentySeconds()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+        TestRun.NewInstall();
         var ads = new Ads("interstitial", 100);
 
         ads.ShowInterstitialAd();
@@ -37,7 +37,7 @@ public class AdsTests
     [Fact]
     public void NoInterstitialForASubscriberOrAtNoChance()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+        TestRun.NewInstall();
         var never = new Ads("interstitial", 0);
         never.ShowInterstitialAd();
         Assert.False(never.LoadingInterstitial);

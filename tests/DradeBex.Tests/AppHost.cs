@@ -25,7 +25,7 @@ internal sealed class AppHost : IDisposable
     {
         if (newInstall)
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+            TestRun.NewInstall();
         }
         // A new run of the app: the ad service holds no reward handler of an earlier run, no button is held disabled.
         typeof(MauiMTAdmobImplementation).GetField(nameof(MauiMTAdmobImplementation.OnUserEarnedReward), BindingFlags.Instance | BindingFlags.NonPublic)
@@ -57,6 +57,20 @@ internal sealed class AppHost : IDisposable
         Main.Find(boxSelector).Change(text);
         Main.Find(boxSelector).Closest("form").Submit();
         Idle();
+    }
+
+    /// <summary>Sends text from the box, then waits for the replies to reach count.</summary>
+    public void Ask(string boxSelector, string text, int replies, string replySelector = ".ai-bubble")
+    {
+        Send(boxSelector, text);
+        WaitForReplies(replies, replySelector);
+    }
+
+    /// <summary>Opens the side menu and taps one of its entries.</summary>
+    public void Menu(string entry)
+    {
+        Main.Find(".navbar-nav.ml-auto li").Click();
+        Main.FindAll(".sideLink").Single(l => l.TextContent.Contains(entry)).Click();
     }
 
     /// <summary>Waits until count replies (AI bubbles, or others) show and none is pending, the spinner hidden.</summary>

@@ -8,12 +8,6 @@ public class ArtTests
 {
     private static string Documents => Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 
-    private static void Describe(AppHost app, string description, int pictures)
-    {
-        app.Send("#question", description);
-        app.WaitForReplies(pictures, ".image-msg-sec");
-    }
-
     [Fact]
     public void DescriptionsAreDrawnSavedAndShownUnderTheUsersBubble()
     {
@@ -21,8 +15,8 @@ public class ArtTests
         Assert.Equal("selected", app.Main.FindAll(".top-sec li")[4].ClassName);
         Globals.Credits = 30;
 
-        Describe(app, "A red fox in the snow", 1);
-        Describe(app, "A blue whale at night", 2);
+        app.Ask("#question", "A red fox in the snow", 1, ".image-msg-sec");
+        app.Ask("#question", "A blue whale at night", 2, ".image-msg-sec");
 
         Assert.Equal(new[] { "A red fox in the snow", "A blue whale at night" }, app.Bubbles("me-bubble"));
         Assert.Equal(new[] { "bubble ai-bubble", "bubble me-bubble", "image-msg-sec", "bubble me-bubble", "image-msg-sec" },
@@ -70,7 +64,7 @@ public class ArtTests
     public void ThePictureDownloadsOnceSharesAndDeletes()
     {
         using var app = new AppHost("/home/art");
-        Describe(app, "A lighthouse", 1);
+        app.Ask("#question", "A lighthouse", 1, ".image-msg-sec");
         var downloads = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
 
         app.Main.FindAll(".image_button li").Single(li => li.TextContent.Contains("Download")).Click();

@@ -22,7 +22,7 @@ public class BuilderTests
     [Fact]
     public void PeopleAreAllOrFoundByNameOrPromptWithTheUsersName()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+        TestRun.NewInstall();
         Globals.Name = "Quentin";
 
         var all = PeopleBuilder.GetAvailablePersonalities();

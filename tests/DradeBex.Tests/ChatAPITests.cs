@@ -10,7 +10,7 @@ public class ChatAPITests : IDisposable
 {
     public ChatAPITests()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+        TestRun.NewInstall();
         Globals.IsSubscribed = false;
         Globals.Credits = 5;
     }

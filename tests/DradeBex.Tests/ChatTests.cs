@@ -13,14 +13,12 @@ public class ChatTests
         using var app = new AppHost("/home/chat");
         Assert.Equal("15", app.Main.Find(".credit-btn").TextContent);
 
-        app.Send("#question", "What is the capital of France?");
-        app.WaitForReplies(1);
+        app.Ask("#question", "What is the capital of France?", 1);
         Assert.Equal(new[] { "me-bubble", "ai-bubble" }, app.Main.FindAll(".bubble").Select(b => b.ClassList[1]));
         Assert.Equal("Messages received: 1. You said: What is the capital of France?", app.Bubbles("ai-bubble")[0]);
         Assert.Equal("14", app.Main.Find(".credit-btn").TextContent);
 
-        app.Send("#question", "And of Spain?");
-        app.WaitForReplies(2);
+        app.Ask("#question", "And of Spain?", 2);
         Assert.Equal("Messages received: 3. You said: And of Spain?", app.Bubbles("ai-bubble")[1]);
         Assert.Equal("13", app.Main.Find(".credit-btn").TextContent);
 
@@ -46,8 +44,7 @@ public class ChatTests
     public void DeletingABubbleDeletesItsMessage()
     {
         using var app = new AppHost("/home/chat");
-        app.Send("#question", "Keep this question");
-        app.WaitForReplies(1);
+        app.Ask("#question", "Keep this question", 1);
 
         app.Main.Find(".ai-bubble li").Click();
         Assert.Empty(app.Bubbles("ai-bubble"));
@@ -73,8 +70,7 @@ public class ChatTests
         using var app = new AppHost("/home/chat");
         app.Db.ChatManager.Insert(new ChatManager.Chat { Topic = "chat_7" });
 
-        app.Send("#question", "Start again");
-        app.WaitForReplies(1);
+        app.Ask("#question", "Start again", 1);
         Assert.Equal(new[] { "chat_7", "chat_8" }, app.Db.ChatManager.GetAll().Select(c => c.Topic));
         Assert.Equal(app.Db.ChatManager.GetIdByTopicName("chat_8"), Globals.ChatId);
     }

@@ -99,8 +99,7 @@ public class CreditsTests
             Assert.True(Globals.IsSubscribed);
             Globals.Credits = 0;
 
-            app.Send("#question", "Free for subscribers?");
-            app.WaitForReplies(1);
+            app.Ask("#question", "Free for subscribers?", 1);
             Assert.Equal(0, Globals.Credits);
             Assert.Empty(app.Main.FindAll(".modal-reward"));
         }
@@ -121,17 +120,14 @@ public class CreditsTests
         ads.InterstitialLoaded = false;
         try
         {
-            app.Send("#question", "One");
-            app.WaitForReplies(1);
+            app.Ask("#question", "One", 1);
             Assert.DoesNotContain("[ad] interstitial shown", app.Output);
             Assert.True(SpinWait.SpinUntil(() => ads.InterstitialLoaded, TimeSpan.FromSeconds(5)));
 
-            app.Send("#question", "Two");
-            app.WaitForReplies(2);
+            app.Ask("#question", "Two", 2);
             Assert.Contains("[ad] interstitial shown", app.Output);
 
-            app.Send("#question", "Three");
-            app.WaitForReplies(3);
+            app.Ask("#question", "Three", 3);
             Assert.Single(app.Output.Split('\n'), line => line.Contains("[ad] interstitial shown"));
         }
         finally
@@ -146,8 +142,7 @@ public class CreditsTests
         using var app = new AppHost("/home/chat", rateUsAllowed: true);
         for (int asked = 1; asked <= 14 && app.Main.FindAll(".modal-review").Count == 0; asked++)
         {
-            app.Send("#question", "Question " + asked);
-            app.WaitForReplies(asked);
+            app.Ask("#question", "Question " + asked, asked);
         }
         Assert.NotNull(app.Main.Find(".modal-review"));
         app.Main.FindAll(".btn-review").Single(b => b.TextContent == "Never").Click();
@@ -157,8 +152,7 @@ public class CreditsTests
         var replies = app.Bubbles("ai-bubble").Length;
         for (int asked = 1; asked <= 5; asked++)
         {
-            app.Send("#question", "Again " + asked);
-            app.WaitForReplies(replies + asked);
+            app.Ask("#question", "Again " + asked, replies + asked);
             Assert.Empty(app.Main.FindAll(".modal-review"));
         }
     }
@@ -187,18 +181,13 @@ public class CreditsTests
     public void TheSideMenuRatesSendsFeedbackAndSharesTheApp()
     {
         using var app = new AppHost("/home/chat");
-        void Menu(string entry)
-        {
-            app.Main.Find(".navbar-nav.ml-auto li").Click();
-            app.Main.FindAll(".sideLink").Single(l => l.TextContent.Contains(entry)).Click();
-            Assert.Empty(app.Main.FindAll(".sidenav"));
-        }
-
-        Menu("Rate Us");
-        Menu("Send Feedback");
+        app.Menu("Rate Us");
+        Assert.Empty(app.Main.FindAll(".sidenav"));
+        app.Menu("Send Feedback");
         Assert.Equal(2, app.Output.Split('\n').Count(line => line == "[launch] " + StoreLink));
 
-        Menu("Share Application");
+        app.Menu("Share Application");
+        Assert.Empty(app.Main.FindAll(".sidenav"));
         Assert.Contains("[share] Share AI ChatBuddy: " + StoreLink, app.Output);
     }
 }

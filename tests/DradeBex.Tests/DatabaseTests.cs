@@ -10,7 +10,7 @@ public class DatabaseTests
 
     public DatabaseTests()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+        TestRun.NewInstall();
         db = new Database();
     }
 

@@ -6,27 +6,15 @@ namespace DradeBex.Tests;
 
 public class HistoryTests
 {
-    private static void Ask(AppHost app, string question, int replies)
-    {
-        app.Send("#question", question);
-        app.WaitForReplies(replies);
-    }
-
-    private static void Menu(AppHost app, string entry)
-    {
-        app.Main.Find(".navbar-nav.ml-auto li").Click();
-        app.Main.FindAll(".sideLink").Single(l => l.TextContent.Contains(entry)).Click();
-    }
-
     [Fact]
     public void HistoryListsChatsReopensOneAndDeletesOne()
     {
         using var app = new AppHost("/home/chat");
-        Ask(app, "First question", 1);
-        Menu(app, "New Chat");
-        Ask(app, "Second question", 1);
+        app.Ask("#question", "First question", 1);
+        app.Menu("New Chat");
+        app.Ask("#question", "Second question", 1);
 
-        Menu(app, "History");
+        app.Menu("History");
         Assert.EndsWith("/home/history", app.Navigation.Uri);
         Assert.Equal(new[] { "First question", "Second question" }, app.Main.FindAll(".msg-title-h").Select(t => t.TextContent));
         Assert.Equal("Messages received: 1. You said: First question", app.Main.FindAll(".history-des")[0].TextContent);
@@ -48,7 +36,7 @@ public class HistoryTests
     public void TheChatTabsHistoryStripReopensAChatAndSeesAll()
     {
         using var app = new AppHost("/home/chat");
-        Ask(app, "Remember me", 1);
+        app.Ask("#question", "Remember me", 1);
         Globals.ChatId = 0;
         app.Navigate("/home/history");
         app.Navigate("/home/chat");

@@ -8,7 +8,7 @@ public class ImageAPITests
     [Fact]
     public async Task APictureTakesCreditsOnlyFromUsersWhoAreNotSubscribed()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, Guid.NewGuid().ToString("N")));
+        TestRun.NewInstall();
         Globals.Credits = 25;
 
         Globals.IsSubscribed = true;

@@ -55,8 +55,7 @@ public class PeopleTests
         Assert.StartsWith("Messages received: 1. You said: Act as a genius musician named Carl.", app.Bubbles("ai-bubble")[0]);
         Assert.Empty(app.Bubbles("me-bubble"));
 
-        app.Send("#question", "Do you like Miles Davis?");
-        app.WaitForReplies(2);
+        app.Ask("#question", "Do you like Miles Davis?", 2);
         Assert.Equal("Messages received: 3. You said: Do you like Miles Davis?", app.Bubbles("ai-bubble")[1]);
         Assert.Equal(13, Globals.Credits);
 

@@ -6,12 +6,6 @@ namespace DradeBex.Tests;
 
 public class TasksTests
 {
-    private static void Send(AppHost app, string text, int replies)
-    {
-        app.Send("#input", text);
-        app.WaitForReplies(replies);
-    }
-
     [Fact]
     public void TheCategoryRowFiltersTheTasks()
     {
@@ -38,15 +32,15 @@ public class TasksTests
         app.Main.FindAll(".row.my-2").Single(r => r.TextContent.Contains("Create a secure password")).Click();
         Assert.Equal(new[] { "What should be length of the password?" }, app.Bubbles("ai-bubble"));
 
-        Send(app, "16", 2);
-        Send(app, "yes", 3);
-        Send(app, "no", 4);
+        app.Ask("#input", "16", 2);
+        app.Ask("#input", "yes", 3);
+        app.Ask("#input", "no", 4);
         Assert.Equal(new[] { "16", "yes", "no" }, app.Bubbles("me-bubble"));
         Assert.Equal("Messages received: 3. You said: Generate a unique password with the following specifications. Length: 16. Has lowercase characters: yes. Has special characters: no",
             app.Bubbles("ai-bubble")[3]);
         Assert.Equal(14, Globals.Credits);
 
-        Send(app, "Make it longer", 5);
+        app.Ask("#input", "Make it longer", 5);
         Assert.Equal("Messages received: 3. You said: Make it longer", app.Bubbles("ai-bubble")[4]);
 
         app.Send("#input", "");
@@ -57,9 +51,9 @@ public class TasksTests
 
         // Done again, the task asks afresh and fills its prompt with the new answers only.
         app.Main.FindAll(".row.my-2").Single(r => r.TextContent.Contains("Create a secure password")).Click();
-        Send(app, "8", 2);
-        Send(app, "no", 3);
-        Send(app, "yes", 4);
+        app.Ask("#input", "8", 2);
+        app.Ask("#input", "no", 3);
+        app.Ask("#input", "yes", 4);
         Assert.EndsWith("Length: 8. Has lowercase characters: no. Has special characters: yes", app.Bubbles("ai-bubble")[3]);
     }
 

@@ -17,6 +17,10 @@ internal static class TestRun
 
     public static string AiServerUrl { get; private set; }
 
+    /// <summary>Gives the app an empty data folder of its own, as on a new install.</summary>
+    public static void NewInstall() =>
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, Guid.NewGuid().ToString("N")));
+
     [ModuleInitializer]
     internal static void Start()
     {

@@ -24,8 +24,7 @@ public class TopBarTests
         app.Main.Find(".overlay").Click();
         Assert.Empty(app.Main.FindAll(".sidenav"));
 
-        app.Main.Find(".navbar-nav.ml-auto li").Click();
-        app.Main.FindAll(".sideLink").Single(l => l.TextContent.Contains("Home")).Click();
+        app.Menu("Home");
         Assert.EndsWith("/home/chat", app.Navigation.Uri);
         Assert.Equal("selected", app.Main.FindAll(".top-sec li")[0].ClassName);
         Assert.NotNull(app.Main.Find("#question"));
@@ -36,14 +35,11 @@ public class TopBarTests
     public void NewChatMakesTheNextQuestionStartTheNextChat()
     {
         using var app = new AppHost("/home/chat");
-        app.Send("#question", "In the first chat");
-        app.WaitForReplies(1);
+        app.Ask("#question", "In the first chat", 1);
 
-        app.Main.Find(".navbar-nav.ml-auto li").Click();
-        app.Main.FindAll(".sideLink").Single(l => l.TextContent.Contains("New Chat")).Click();
+        app.Menu("New Chat");
         Assert.Equal(0, Globals.ChatId);
-        app.Send("#question", "In the second chat");
-        app.WaitForReplies(1);
+        app.Ask("#question", "In the second chat", 1);
         Assert.Equal(new[] { "In the second chat" }, app.Bubbles("me-bubble"));
 
         var second = app.Db.ChatManager.GetIdByTopicName("chat_2");

@@ -89,7 +89,7 @@ namespace DradeBex.Views.Pages
         public string Topic { get; set; }
         protected override void OnParametersSet()
         {          
-            // Values other than the five known topics leave the defaults, so the chat tab shows.
+            // Values other than the five known topics leave the tab as it is: on a new view, the chat tab.
             switch (Topic)
             {
                 case "chat":
