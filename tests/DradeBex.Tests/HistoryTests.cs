@@ -30,6 +30,12 @@ public class HistoryTests
         Assert.Equal(new[] { "Second question" }, app.Main.FindAll(".msg-title-h").Select(t => t.TextContent));
         Assert.Equal(new[] { "chat_2" }, app.Db.ChatManager.GetAll().Select(c => c.Topic));
         Assert.Empty(app.Db.ConvoManager.GetConversationbyChatId(firstChat));
+
+        // The deleted chat was the open one, so the next question starts a new chat.
+        app.Navigate("/home/chat");
+        app.Ask("#question", "After the delete", 1);
+        app.Navigate("/home/history");
+        Assert.Equal(new[] { "Second question", "After the delete" }, app.Main.FindAll(".msg-title-h").Select(t => t.TextContent));
     }
 
     [Fact]

@@ -56,21 +56,26 @@ public class TalkTests
     }
 
     [Fact]
-    public void TheMicOfEachQuestionBoxPutsWhatWasHeardIntoIt()
+    public void TheMicOfEachQuestionBoxPutsWhatWasHeardIntoItAtEachTap()
     {
-        using var app = StartWithSpeechAt("/home/chat", "Heard in chat", "Heard in tasks", "Heard in people");
-        app.Main.Find(".mic-btn").Click();
-        app.Main.WaitForAssertion(() => Assert.Equal("Heard in chat", app.Main.Find("#question").GetAttribute("value")));
+        using var app = StartWithSpeechAt("/home/chat", "Heard in chat", "Heard again in chat", "Heard in tasks", "Heard again in tasks", "Heard in people", "Heard again in people");
+        void HearTwice(string mic, string box, string where)
+        {
+            foreach (var heard in new[] { "Heard in " + where, "Heard again in " + where })
+            {
+                app.Main.Find(mic).Click();
+                app.Main.WaitForAssertion(() => Assert.Equal(heard, app.Main.Find(box).GetAttribute("value")));
+            }
+        }
+        HearTwice(".mic-btn", "#question", "chat");
 
         app.Navigate("/home/task");
         app.Main.FindAll(".row.my-2").Single(r => r.TextContent.Contains("Create a secure password")).Click();
-        app.Main.Find("#btnListen").Click();
-        app.Main.WaitForAssertion(() => Assert.Equal("Heard in tasks", app.Main.Find("#input").GetAttribute("value")));
+        HearTwice("#btnListen", "#input", "tasks");
 
         app.Navigate("/home/people");
         app.Main.Find(".name-int").Change("Zoe");
         app.Main.FindAll("button").Single(b => b.TextContent == "Save").Click();
-        app.Main.Find(".mic-btn").Click();
-        app.Main.WaitForAssertion(() => Assert.Equal("Heard in people", app.Main.Find("#question").GetAttribute("value")));
+        HearTwice(".mic-btn", "#question", "people");
     }
 }

@@ -17,7 +17,8 @@ public class TopBarTests
     [Fact]
     public void SideMenuOpensClosesAndHomeGoesToTheChatTab()
     {
-        using var app = new AppHost("/home/task");
+        // The Talk tab is tapped, so the address stays /home/chat.
+        using var app = new AppHost("/home/chat");
         app.Main.FindAll(".top-sec li")[2].Click();
         app.Main.Find(".navbar-nav.ml-auto li").Click();
         Assert.NotNull(app.Main.Find(".sidenav"));
@@ -39,6 +40,8 @@ public class TopBarTests
 
         app.Menu("New Chat");
         Assert.Equal(0, Globals.ChatId);
+        Assert.Empty(app.Main.FindAll(".bubble"));
+        Assert.NotNull(app.Main.Find(".history-sec"));
         app.Ask("#question", "In the second chat", 1);
         Assert.Equal(new[] { "In the second chat" }, app.Bubbles("me-bubble"));
 

@@ -49,6 +49,11 @@ namespace DradeBex.Views.Pages
             // The chat row goes first, then each of its conversations, so nothing in the history
             // still points at the deleted chat's id.
             Db.ChatManager.Delete(chat);
+            // With the open chat gone, the next question starts a new chat, as after New Chat.
+            if (Globals.ChatId == chat.Id)
+            {
+                Globals.ChatId = 0;
+            }
             // ToList takes a copy before deleting, so the loop does not walk a collection that
             // DeleteConversation is changing.
             var conversations = Db.ConvoManager.GetConversationbyChatId(chat.Id).ToList();

@@ -122,8 +122,13 @@ namespace DradeBex.Views.Pages
 
         }
 
+        // Bumped each time the top bar shows the chat, so the chat tab is built anew for the
+        // chat in Globals.ChatId.
+        private int chatKey;
+
         public void DisplayChat()
         {
+            chatKey++;
             ShowChat();
         }
 
@@ -152,6 +157,7 @@ namespace DradeBex.Views.Pages
                 // Only the selected tab's component is created; switching tabs throws away the old
                 // one and its state.
                 builder.OpenComponent<Parts.Chat>(25);
+                builder.SetKey(chatKey);
                 builder.CloseComponent();
             }
             if (showTasks)

@@ -206,6 +206,8 @@ namespace DradeBex.Views.Parts
                 {
                     CancelListen = new CancellationTokenSource();
                     var cancelToken = CancelListen.Token;
+                    // Set while the listen runs, so only a tap during it cancels.
+                    Listening = true;
                     try
                     {
                         // Partial results are appended to Question with a trailing space. The
@@ -216,7 +218,7 @@ namespace DradeBex.Views.Parts
                             Question += partialText + " ";
                         }), cancelToken);
 
-                        Listening = true;
+                        Listening = false;
                     }
                     catch (Exception exc)
                     {

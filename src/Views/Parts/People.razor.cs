@@ -228,6 +228,8 @@ public partial class People : ComponentBase
             {
                 CancelListen = new CancellationTokenSource();
                 var cancelToken = this.CancelListen.Token;
+                // Set while the listen runs, so only a tap during it cancels.
+                Listening = true;
 
                 // We really don't need to show this, idea is to show the speech recognition segments that return from Listen Progress...
                 Progress<string> recognitionText = new Progress<string>(partialText =>
@@ -239,7 +241,7 @@ public partial class People : ComponentBase
                 try
                 {
                     Question = await Speech.Listen(System.Globalization.CultureInfo.GetCultureInfo("en-us"), recognitionText, cancelToken);
-                    Listening = true;
+                    Listening = false;
                 }
                 catch (Exception ex)
                 {

@@ -158,6 +158,8 @@ public class Tasks : ComponentBase
             {
                 CancelListen = new CancellationTokenSource();
                 var cancelToken = CancelListen.Token;
+                // Set while the listen runs, so only a tap during it cancels.
+                Listening = true;
 
                 try
                 {
@@ -168,7 +170,7 @@ public class Tasks : ComponentBase
                         {
                             Input += partialText + " ";
                         }), cancelToken);
-                    Listening = true;
+                    Listening = false;
                 }
                 catch (Exception exception)
                 {

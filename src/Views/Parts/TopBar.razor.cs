@@ -104,11 +104,13 @@ public class TopBar : ComponentBase, IDisposable
     }
 
 
-    public void LoadHome()
+    public async Task LoadHome()
     {
         // Menu actions are only drawn while the menu is open, so this toggle always closes it
         // before leaving.
         ToggleSettings();
+        // The address may already be /home/chat, with another tab shown.
+        await OnDisplayChat.InvokeAsync();
         Navigation.NavigateTo("/home/chat");
     }
 
