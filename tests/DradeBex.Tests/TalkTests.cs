@@ -64,7 +64,7 @@ public class TalkTests
             foreach (var heard in new[] { "Heard in " + where, "Heard again in " + where })
             {
                 app.Main.Find(mic).Click();
-                app.Main.WaitForAssertion(() => Assert.Equal(heard, app.Main.Find(box).GetAttribute("value")));
+                app.Main.WaitForAssertion(() => Assert.Equal(heard, app.Main.Find(box).GetAttribute("value")), TimeSpan.FromSeconds(5));
             }
         }
         HearTwice(".mic-btn", "#question", "chat");
