@@ -58,7 +58,7 @@ public class TalkTests
     [Fact]
     public void TheMicOfEachQuestionBoxPutsWhatWasHeardIntoItAtEachTap()
     {
-        using var app = StartWithSpeechAt("/home/chat", "Heard in chat", "Heard again in chat", "Heard in tasks", "Heard again in tasks", "Heard in people", "Heard again in people");
+        using var app = StartWithSpeechAt("/home/chat", "Heard in chat", "Heard again in chat", "Heard in tasks", "Heard again in tasks", "Heard in people", "Heard again in people", "Heard in art", "Heard again in art");
         void HearTwice(string mic, string box, string where)
         {
             foreach (var heard in new[] { "Heard in " + where, "Heard again in " + where })
@@ -77,5 +77,8 @@ public class TalkTests
         app.Main.Find(".name-int").Change("Zoe");
         app.Main.FindAll("button").Single(b => b.TextContent == "Save").Click();
         HearTwice(".mic-btn", "#question", "people");
+
+        app.Navigate("/home/art");
+        HearTwice(".mic-btn", "#question", "art");
     }
 }

@@ -79,6 +79,8 @@ namespace DradeBex.Views.Parts
 				{
 					this.CancelListen = new CancellationTokenSource();
 					CancellationToken cancelToken = this.CancelListen.Token;
+					// Set while the listen runs, so only a tap during it cancels.
+					this.Listening = true;
 					try
 					{
 						// Each partial result is appended with a trailing space, and the final
@@ -87,9 +89,7 @@ namespace DradeBex.Views.Parts
 						{
 							this.Question = this.Question + partialText + " ";
 						}), cancelToken);
-						// Set only after Listen returns, so a second tap while listening still
-						// takes the start branch.
-						this.Listening = true;
+						this.Listening = false;
 					}
 					catch (Exception ex)
 					{
@@ -107,7 +107,7 @@ namespace DradeBex.Views.Parts
 			}
 			else
 			{
-				// Listening is only true after a successful Listen, so CancelListen has been
+				// Listening is only true while a Listen runs, so CancelListen has been
 				// created by then.
 				this.CancelListen.Cancel();
 				this.Listening = false;
