@@ -133,6 +133,10 @@ namespace Microsoft.Maui.ApplicationModel
         {
         }
 
+        public class StorageRead
+        {
+        }
+
         public class StorageWrite
         {
         }

@@ -24,7 +24,7 @@ namespace DradeBex.Classes
         public async Task<string> GetOpenApiGPT3_5(string prompt, List<Convo> conversation, int maxTokens)
         {
             // Authenticate using Authorization Header (bearer)
-            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", "YOUR_OPENAI_API_KEY");
+            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Globals.OpenAIApiKey);
 
             // Limit the number of previous conversations that will be sent.
             int messageCount = 3;
@@ -89,7 +89,7 @@ namespace DradeBex.Classes
         public async Task<string> GetOpenApiGPT3_5(string prompt, List<Models.ConvoManager.Convo> conversation, int maxTokens)
         {
             // Authenticate using Authorization Header (bearer)
-            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", "YOUR_OPENAI_API_KEY");
+            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Globals.OpenAIApiKey);
 
             // Limit the number of previous conversations that will be sent.
             int messageCount = 3;
@@ -156,7 +156,7 @@ namespace DradeBex.Classes
         {
             prompt += ", Please respond in less than 100 words.";
             // Authenticate using Authorization Header (bearer)
-            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", "YOUR_OPENAI_API_KEY");
+            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Globals.OpenAIApiKey);
             var messages = new[]
             {
                 new { role = "system", content = "You are a helpful assistant." },

@@ -80,6 +80,10 @@ namespace DradeBex.Classes
         // The OpenAI web API's address; the setting OPENAI_BASE_URL points it elsewhere, such as a local stand-in.
         public static string OpenAIBaseUrl => Environment.GetEnvironmentVariable("OPENAI_BASE_URL") ?? "https://api.openai.com";
 
+        // The services' keys come from the settings OPENAI_API_KEY and STABILITY_API_KEY, so no build holds them in its code.
+        public static string OpenAIApiKey => Environment.GetEnvironmentVariable("OPENAI_API_KEY") ?? "YOUR_OPENAI_API_KEY";
+        public static string StabilityApiKey => Environment.GetEnvironmentVariable("STABILITY_API_KEY") ?? "YOUR_STABILITY_API_KEY";
+
         public static Ads AdsInterstitials = new Ads("YOUR_ADMOB_INTERSTITIAL_AD_UNIT_ID", 50);
 
         public static bool IsButtonDisabled = false;

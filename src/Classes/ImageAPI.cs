@@ -25,7 +25,7 @@ namespace DradeBex.Classes
         public async Task<string> GetImageUrlUsingDalleAPI(string prompt)
         {
 
-            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", "YOUR_OPENAI_API_KEY");
+            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Globals.OpenAIApiKey);
 
             // Creating Content Payload
             var jsonContent = new StringContent(JsonConvert.SerializeObject(new
@@ -74,7 +74,7 @@ namespace DradeBex.Classes
         /// <returns></returns>
         public async Task<string> GetImageStabilityAPI(string prompt)
         {
-            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", "YOUR_STABILITY_API_KEY");
+            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Globals.StabilityApiKey);
             // Creating Content Payload
             var jsonContent = new StringContent(JsonConvert.SerializeObject(new
             {

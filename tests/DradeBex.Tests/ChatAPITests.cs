@@ -15,7 +15,11 @@ public class ChatAPITests : IDisposable
         Globals.Credits = 5;
     }
 
-    public void Dispose() => Environment.SetEnvironmentVariable("OPENAI_BASE_URL", TestRun.AiServerUrl);
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("OPENAI_BASE_URL", TestRun.AiServerUrl);
+        Environment.SetEnvironmentVariable("OPENAI_API_KEY", null);
+    }
 
     private static List<Convo> Conversation(int count) => Enumerable.Range(1, count)
         .Select(i => new Convo { Text = $"line {i}<br />more", Speaker = i % 2 == 1 ? Convo.SpeakerEnum.Person : Convo.SpeakerEnum.Machine })
@@ -36,10 +40,11 @@ public class ChatAPITests : IDisposable
         });
         await server.StartAsync();
         Environment.SetEnvironmentVariable("OPENAI_BASE_URL", server.Urls.First());
+        Environment.SetEnvironmentVariable("OPENAI_API_KEY", "key-from-the-setting");
 
         Assert.Equal("fine", await new ChatAPI().GetOpenApiGPT3_5("line 5", Conversation(5), 42));
 
-        Assert.StartsWith("Bearer ", authorization);
+        Assert.Equal("Bearer key-from-the-setting", authorization);
         Assert.Equal(42, (int)sent["max_tokens"]);
         var messages = sent["messages"].AsArray().Select(m => ((string)m["role"], (string)m["content"]));
         Assert.Equal(new[] { ("user", "line 3\nmore"), ("assistant", "line 4\nmore"), ("user", "line 5\nmore") }, messages);

@@ -66,6 +66,12 @@ public class TasksTests
         app.WaitForReplies(1);
         Assert.StartsWith("Messages received: 1. You said: I want you to act as my personal trainer", app.Bubbles("ai-bubble")[0]);
         Assert.Empty(app.Bubbles("me-bubble"));
+
+        // Left at its first question, a task doesn't take the next task's prompt as its answer.
+        app.Main.FindAll(".row.my-2").Single(r => r.TextContent.Contains("Create a secure password")).Click();
+        app.Main.FindAll(".row.my-2").Single(r => r.TextContent.Contains("Nutritionist")).Click();
+        app.WaitForReplies(1);
+        Assert.StartsWith("Messages received: 1. You said: I want you to act as a nutritionist", app.Bubbles("ai-bubble")[0]);
     }
 
     [Fact]

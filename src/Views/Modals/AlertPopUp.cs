@@ -62,7 +62,7 @@ namespace DradeBex.Views.Modals
             Globals.ShowRewardedVideo();
             // Runs straight after asking for the ad to show, without waiting for the reward to be
             // granted.
-            Callback.InvokeAsync().GetAwaiter().GetResult();
+            await Callback.InvokeAsync();
 
         }
 

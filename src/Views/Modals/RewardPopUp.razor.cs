@@ -27,11 +27,12 @@ namespace DradeBex.Views.Modals
             isLoading = true;
 
             // If no rewarded ad is ready, a load is started and the loop checks IsRewardedLoaded
-            // once a second until it reports true.
+            // once a second until it reports true, six seconds at most: an ad that doesn't load
+            // is not shown, and the modal closes.
             if (!CrossMauiMTAdmob.Current.IsRewardedLoaded())
             {
                 Globals.LoadRewardedVideo();
-                while (!CrossMauiMTAdmob.Current.IsRewardedLoaded())
+                for (int tries = 0; tries < 6 && !CrossMauiMTAdmob.Current.IsRewardedLoaded(); tries++)
                 {
                     await Task.Delay(1000);
                 }
@@ -48,7 +49,7 @@ namespace DradeBex.Views.Modals
         private async void Close()
         {
             // Closing is refused while WatchAd is waiting, so that path alone closes the modal
-            // once the ad is ready.
+            // once the ad is ready or the wait is over.
             if (isLoading)
             {
                 var toast = CommunityToolkit.Maui.Alerts.Toast.Make("Please wait...", CommunityToolkit.Maui.Core.ToastDuration.Short, 14);

@@ -55,12 +55,13 @@ namespace DradeBex.Views.Parts
 		}
 
 		/// <summary>
-		/// Scrolls after every render while the flag is set, so new bubbles come into view.
+		/// Scrolls after a render that set the flag, so new bubbles come into view.
 		/// </summary>
 		protected override async Task OnAfterRenderAsync(bool firstRender)
 		{
 			if (this.ScrollNeeded)
 			{
+				this.ScrollNeeded = false;
 				await this.ScrollToBottom();
 			}
 			await base.OnAfterRenderAsync(firstRender);

@@ -45,6 +45,7 @@ namespace DradeBex.Views.Parts
         {
             if (ScrollNeeded)
             {
+                ScrollNeeded = false;
                 await ScrollToBottom();
             }
             await base.OnAfterRenderAsync(firstRender);

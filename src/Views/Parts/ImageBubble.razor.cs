@@ -198,13 +198,9 @@ namespace DradeBex.Views.Parts
         {
             await Toast.Make("Please grant access to external storage", CommunityToolkit.Maui.Core.ToastDuration.Short, 12).Show();
         }
-        // This call does not wait for the user's answer. The method returns false whenever the
-        // permission was not already held, and request code 1 is what reaches the activity's
-        // permission callback.
-        ActivityCompat.RequestPermissions(
-              activity,
-              new String[] { Android.Manifest.Permission.ReadExternalStorage },
-              1);
+        // This waits for the user's answer, so Download's own request doesn't come while this
+        // dialog is open. The method returns false whenever the permission was not already held.
+        await Permissions.RequestAsync<Permissions.StorageRead>();
         
 
 

@@ -225,12 +225,12 @@ public class Tasks : ComponentBase
         else
         {
             // GoPrompt reads Input, so a task with no requests puts its Prompt there and sends it
-            // as a hidden first prompt.
+            // as a hidden first prompt, not as an answer to a task left midway.
+            UseTaskInput = false;
             Input = CurrentTask.Prompt;
             bool isFirstPrompt = true;
             await GoPrompt(isFirstPrompt);
             Input = string.Empty;
-            UseTaskInput = false;
         }
 
         // Reveals the conversation and input areas. No code in this class sets it back to false.
@@ -294,6 +294,7 @@ public class Tasks : ComponentBase
     {
         if (ScrollNeeded)
         {
+            ScrollNeeded = false;
             await ScrollToBottom();
         }
 
