@@ -64,10 +64,6 @@ namespace AndroidX.Core.App
     public static class ActivityCompat
     {
         public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => false;
-
-        public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
-        {
-        }
     }
 }
 
