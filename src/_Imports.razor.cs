@@ -4,8 +4,6 @@ using Microsoft.JSInterop;
 using DradeBex;
 using DradeBex.Models;
 using Blazored.Modal.Services;
-#pragma warning disable 0169
-#nullable restore
 namespace DradeBex
 {
 	/// <summary>
@@ -30,4 +28,3 @@ namespace DradeBex
 		private IJSRuntime JSRuntime { get; set; }
 	}
 }
-#pragma warning restore 1591

@@ -22,8 +22,6 @@ using DradeBex.Classes;
 using DradeBex.Models;
 using DradeBex.Views.Modals;
 using DradeBex.Views.Parts;
-#pragma warning disable 0169
-#nullable restore
 namespace DradeBex.Views.Parts
 {
 	/// <summary>
@@ -102,7 +100,7 @@ namespace DradeBex.Views.Parts
 				}
 				else
 				{
-					await Toast.Make("Permission denied", ToastDuration.Short, 14.0).Show(default(CancellationToken));
+					await Toast.Make("Permission denied", ToastDuration.Short, 14.0).Show();
 					this.Listening = false;
 				}
 			}
@@ -170,12 +168,12 @@ namespace DradeBex.Views.Parts
 					}
 					else
 					{
-						await Toast.Make("Please check your network connection and try again.", ToastDuration.Short, 14.0).Show(default(CancellationToken));
+						await Toast.Make("Please check your network connection and try again.", ToastDuration.Short, 14.0).Show();
 					}
 				}
 				else
 				{
-					await Toast.Make("Please write something first", ToastDuration.Short, 14.0).Show(default(CancellationToken));
+					await Toast.Make("Please write something first", ToastDuration.Short, 14.0).Show();
 				}
 			}
 			else
@@ -223,7 +221,7 @@ namespace DradeBex.Views.Parts
 			}
 			else
 			{
-				await Toast.Make("Please check your network connection and try again.", ToastDuration.Short, 14.0).Show(default(CancellationToken));
+				await Toast.Make("Please check your network connection and try again.", ToastDuration.Short, 14.0).Show();
 			}
 		}
 
@@ -239,7 +237,7 @@ namespace DradeBex.Views.Parts
 				base.StateHasChanged();
 				return;
 			}
-			Toast.Make("There's nothing to delete", ToastDuration.Short, 14.0).Show(default(CancellationToken));
+			Toast.Make("There's nothing to delete", ToastDuration.Short, 14.0).Show();
 		}
 
 		/// <summary>
@@ -277,16 +275,16 @@ namespace DradeBex.Views.Parts
 			}
 		}
 
-		protected override void BuildRenderTree(RenderTreeBuilder __builder)
+		protected override void BuildRenderTree(RenderTreeBuilder builder)
 		{
-			__builder.OpenElement(0, "section");
-			__builder.AddAttribute(1, "class", "chatarea");
+			builder.OpenElement(0, "section");
+			builder.AddAttribute(1, "class", "chatarea");
 
 			
-			__builder.OpenElement(2, "div");
-			__builder.AddAttribute(3, "class", "container");
+			builder.OpenElement(2, "div");
+			builder.AddAttribute(3, "class", "container");
 			// Counts the position of each entry so delete callbacks receive the matching index.
-			int num = 0;
+			int index = 0;
 
 			foreach (Convo convo in this.Conversation)
 			{
@@ -294,84 +292,84 @@ namespace DradeBex.Views.Parts
 				// others the user bubble.
 				if (convo.Speaker == Convo.SpeakerEnum.Start)
 				{
-					__builder.OpenComponent<AIBubble>(4);
-					__builder.AddAttribute(5, "Text", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(convo.Text));
-					__builder.AddAttribute(6, "DeleteItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Action<int>>(new Action<int>(this.Delete)));
-					__builder.AddAttribute(7, "Serial", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(num));
-					__builder.CloseComponent();
+					builder.OpenComponent<AIBubble>(4);
+					builder.AddAttribute(5, "Text", convo.Text);
+					builder.AddAttribute(6, "DeleteItem", new Action<int>(this.Delete));
+					builder.AddAttribute(7, "Serial", index);
+					builder.CloseComponent();
 				}
 				else if (convo.Speaker == Convo.SpeakerEnum.Machine)
 				{
-					__builder.OpenComponent<ImageBubble>(8);
-					__builder.AddAttribute(9, "ImageUrl", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(convo.ImageUrl));
-					__builder.AddAttribute(10, "ImagePath", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(convo.ImagePath));
-					__builder.AddAttribute(11, "DeleteItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Action<int>>(new Action<int>(this.Delete)));
-					__builder.AddAttribute(12, "Serial", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(num));
-					__builder.CloseComponent();
+					builder.OpenComponent<ImageBubble>(8);
+					builder.AddAttribute(9, "ImageUrl", convo.ImageUrl);
+					builder.AddAttribute(10, "ImagePath", convo.ImagePath);
+					builder.AddAttribute(11, "DeleteItem", new Action<int>(this.Delete));
+					builder.AddAttribute(12, "Serial", index);
+					builder.CloseComponent();
 				}
 				else
 				{
-					__builder.OpenComponent<MeBubble>(13);
-					__builder.AddAttribute(14, "Text", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(convo.Text));
-					__builder.AddAttribute(15, "DeleteItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Action<int>>(new Action<int>(this.Delete)));
-					__builder.AddAttribute(16, "Serial", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(num));
-					__builder.CloseComponent();
+					builder.OpenComponent<MeBubble>(13);
+					builder.AddAttribute(14, "Text", convo.Text);
+					builder.AddAttribute(15, "DeleteItem", new Action<int>(this.Delete));
+					builder.AddAttribute(16, "Serial", index);
+					builder.CloseComponent();
 				}
-				num++;
+				index++;
 			}
 
-			__builder.OpenElement(17, "div");
+			builder.OpenElement(17, "div");
 			// The spinner stays in the markup and is only hidden, so its position at the end of
 			// the list is fixed.
-			__builder.AddAttribute(18, "hidden", !this.ShowWait);
-			__builder.AddAttribute(19, "class", "spinner");
-			__builder.AddMarkupContent(20, "<img width=\"48\" src=\"/images/spinner.svg\">");
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.AddMarkupContent(21, "\r\n\r\n");
-			__builder.OpenElement(22, "section");
-			__builder.AddAttribute(23, "class", "que-sec");
-			__builder.OpenElement(24, "div");
-			__builder.AddAttribute(25, "class", "container");
-			__builder.OpenElement(26, "div");
-			__builder.AddAttribute(27, "class", "row");
-			__builder.OpenElement(28, "div");
-			__builder.AddAttribute(29, "class", "col-lg-12");
-			__builder.OpenElement(30, "div");
-			__builder.AddAttribute(31, "style", "position: relative;");
-			__builder.OpenElement(32, "button");
-			__builder.AddAttribute(33, "name", "btnSpeak");
-			__builder.AddAttribute(34, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(this.ListenToggle)));
-			__builder.AddAttribute(35, "class", "mic-btn");
-			__builder.AddMarkupContent(36, "<img src=\"/images/mic.png\" width=\"15\" alt>");
-			__builder.CloseElement();
-			__builder.AddMarkupContent(37, "\r\n                    ");
-			__builder.OpenElement(38, "form");
+			builder.AddAttribute(18, "hidden", !this.ShowWait);
+			builder.AddAttribute(19, "class", "spinner");
+			builder.AddMarkupContent(20, "<img width=\"48\" src=\"/images/spinner.svg\">");
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.AddMarkupContent(21, "\r\n\r\n");
+			builder.OpenElement(22, "section");
+			builder.AddAttribute(23, "class", "que-sec");
+			builder.OpenElement(24, "div");
+			builder.AddAttribute(25, "class", "container");
+			builder.OpenElement(26, "div");
+			builder.AddAttribute(27, "class", "row");
+			builder.OpenElement(28, "div");
+			builder.AddAttribute(29, "class", "col-lg-12");
+			builder.OpenElement(30, "div");
+			builder.AddAttribute(31, "style", "position: relative;");
+			builder.OpenElement(32, "button");
+			builder.AddAttribute(33, "name", "btnSpeak");
+			builder.AddAttribute(34, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, this.ListenToggle));
+			builder.AddAttribute(35, "class", "mic-btn");
+			builder.AddMarkupContent(36, "<img src=\"/images/mic.png\" width=\"15\" alt>");
+			builder.CloseElement();
+			builder.AddMarkupContent(37, "\r\n                    ");
+			builder.OpenElement(38, "form");
 			// The form submit triggers generation, so the send button and the keyboard send key
 			// act the same way.
-			__builder.AddAttribute(39, "onsubmit", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<EventArgs>(this, new Func<Task>(this.GenerateImage)));
-			__builder.OpenElement(40, "input");
-			__builder.AddAttribute(41, "id", "question");
-			__builder.AddAttribute(42, "name", "question");
-			__builder.AddAttribute(43, "type", "text");
-			__builder.AddAttribute(44, "enterkeyhint", "send");
-			__builder.AddAttribute(45, "placeholder", "What do you want to create?");
-			__builder.AddAttribute(46, "class", "form-control");
-			__builder.AddAttribute(47, "value", Microsoft.AspNetCore.Components.BindConverter.FormatValue(this.Question, null));
+			builder.AddAttribute(39, "onsubmit", EventCallback.Factory.Create<EventArgs>(this, this.GenerateImage));
+			builder.OpenElement(40, "input");
+			builder.AddAttribute(41, "id", "question");
+			builder.AddAttribute(42, "name", "question");
+			builder.AddAttribute(43, "type", "text");
+			builder.AddAttribute(44, "enterkeyhint", "send");
+			builder.AddAttribute(45, "placeholder", "What do you want to create?");
+			builder.AddAttribute(46, "class", "form-control");
+			builder.AddAttribute(47, "value", BindConverter.FormatValue(this.Question));
 			// Binds on change rather than per keystroke, so Question updates when the input
 			// commits.
-			__builder.AddAttribute(48, "onchange", Microsoft.AspNetCore.Components.EventCallback.Factory.CreateBinder<string>(this, __value => this.Question = __value, this.Question, null));
-			__builder.SetUpdatesAttributeName("value");
-			__builder.CloseElement();
-			__builder.AddMarkupContent(49, "\r\n                        ");
-			__builder.AddMarkupContent(50, "<button type=\"submit\" class=\"send-btn\" name=\"btnSend\" id=\"btnSend\"><img src=\"/images/send.png\" width=\"15\" alt></button>");
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.CloseElement();
+			builder.AddAttribute(48, "onchange", EventCallback.Factory.CreateBinder(this, value => this.Question = value, this.Question));
+			builder.SetUpdatesAttributeName("value");
+			builder.CloseElement();
+			builder.AddMarkupContent(49, "\r\n                        ");
+			builder.AddMarkupContent(50, "<button type=\"submit\" class=\"send-btn\" name=\"btnSend\" id=\"btnSend\"><img src=\"/images/send.png\" width=\"15\" alt></button>");
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.CloseElement();
 		}
 
 		private string generatedImageUrl;
@@ -410,4 +408,3 @@ namespace DradeBex.Views.Parts
 		private List<Convo> Conversation { get; set; } = new List<Convo>();
 	}
 }
-#pragma warning restore 1591
