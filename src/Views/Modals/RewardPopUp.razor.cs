@@ -140,8 +140,8 @@ namespace DradeBex.Views.Modals
             builder.AddAttribute(37, "class", "free-credits-text");
             builder.OpenElement(38, "b");
             builder.AddMarkupContent(39, "\r\n                    Get ");
-            // The daily credit count is a literal here and is rendered as text.
-            builder.AddContent(40, 5);
+            // The daily credit count is rendered as text.
+            builder.AddContent(40, Globals.DAILY_FREE_CREDITS);
             builder.AddMarkupContent(41, " free credits every day when you run ChatBuddy\r\n                ");
             builder.CloseElement();
             builder.CloseElement();

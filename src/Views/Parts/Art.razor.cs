@@ -117,7 +117,7 @@ namespace DradeBex.Views.Parts
 		{
 			// Subscribers skip the credit check; others need at least 10 credits, otherwise the
 			// reward popup opens and no request is made.
-			if (Globals.Credits >= 10 || Globals.IsSubscribed)
+			if (Globals.Credits >= Globals.IMAGE_COST || Globals.IsSubscribed)
 			{
 				if (!string.IsNullOrEmpty(this.Question))
 				{

@@ -85,7 +85,7 @@ namespace DradeBex.Views.Parts
         {
             // A question needs at least one credit or an active subscription. Otherwise the reward
             // popup opens.
-            if (Globals.Credits >= 1 || Globals.IsSubscribed)
+            if (Globals.Credits >= Globals.CHAT_COST || Globals.IsSubscribed)
             {
                 if (!string.IsNullOrEmpty(Question))
                 {

@@ -118,7 +118,7 @@ public partial class People : ComponentBase
     public async Task Ask(bool isFirstPrompt, int maxTokens)
     {
 
-        if (Globals.Credits >= 1 || Globals.IsSubscribed)
+        if (Globals.Credits >= Globals.CHAT_COST || Globals.IsSubscribed)
         {
             if (!string.IsNullOrEmpty(Question))
             {

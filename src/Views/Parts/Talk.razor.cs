@@ -55,7 +55,7 @@ public partial class Talk : ComponentBase
         // This view checks the network before credits, which is the reverse of the chat view.
         if (Connectivity.NetworkAccess == NetworkAccess.Internet || Connectivity.ConnectionProfiles.Contains(ConnectionProfile.Cellular))
         {
-            if (Globals.Credits >= 1 || Globals.IsSubscribed)
+            if (Globals.Credits >= Globals.CHAT_COST || Globals.IsSubscribed)
             {
                 isButtonClicked = true;
                 if (!Listening)

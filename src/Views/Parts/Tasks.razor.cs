@@ -60,7 +60,7 @@ public class Tasks : ComponentBase
     /// </summary>
     public async Task GoPrompt(bool isFirstPrompt)
     {
-        if (Globals.Credits >= 1 || Globals.IsSubscribed)
+        if (Globals.Credits >= Globals.CHAT_COST || Globals.IsSubscribed)
         {
             if (!string.IsNullOrEmpty(Input))
             {
