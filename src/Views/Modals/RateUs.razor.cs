@@ -30,7 +30,7 @@ namespace DradeBex.Views.Modals
             await BlazoredModal.CloseAsync();
         }
 
-        private async Task NaverClicked()
+        private async Task NeverClicked()
         {
             Globals.NeverShowAgain = true;
             await BlazoredModal.CloseAsync();
@@ -76,7 +76,7 @@ namespace DradeBex.Views.Modals
             builder.OpenElement(19, "button");
             builder.AddAttribute(20, "type", "button");
             builder.AddAttribute(21, "class", "btn-review");
-            builder.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, NaverClicked));
+            builder.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, NeverClicked));
             builder.AddMarkupContent(23, "<img src=\"/images/never.png\" width=\"20\" class=\"me-1\" alt=\"image\">Never");
             builder.CloseElement();
 

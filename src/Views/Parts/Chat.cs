@@ -269,13 +269,13 @@ namespace DradeBex.Views.Parts
                     var recentChatId = chats[chats.Count - 1].Id;
                     var chatName = Db.ChatManager.GetChatById(recentChatId).Topic;
 
-                    var chatNumSplit = chatName.Split("_")[0];
+                    var chatPrefix = chatName.Split("_")[0];
                     // int.Parse throws if the topic has no '_' or the part after it is not an
                     // integer.
                     var chatNum = int.Parse(chatName.Split('_')[1]);
 
                     chatNum = chatNum + 1;
-                    chatFullName = $"{chatNumSplit}_{chatNum}";
+                    chatFullName = $"{chatPrefix}_{chatNum}";
 
                     Models.ChatManager.Chat chat = new Models.ChatManager.Chat()
                     {

@@ -81,7 +81,7 @@ public partial class People : ComponentBase
         await JSRuntime.InvokeVoidAsync("scrollToBottom");
     }
 
-    private void ClearInput()
+    private void ClearConversation()
     {
         Conversation = new List<Convo>();
     }
@@ -94,7 +94,7 @@ public partial class People : ComponentBase
         ShowInput = false;
         StateHasChanged();
 
-        ClearInput();
+        ClearConversation();
         CurrentPerson = PeopleList[index];
         // The personality prompt is sent as the first question. It is flagged IsFirstPrompt so the
         // chat view skips its bubble but it remains in Conversation as context.

@@ -145,7 +145,7 @@ public class Tasks : ComponentBase
     /// <summary>
     /// Replaces the conversation with a new empty list; the Input text is left as it is.
     /// </summary>
-    void ClearInput()
+    void ClearConversation()
     {
         Conversation = new();
     }
@@ -212,7 +212,7 @@ public class Tasks : ComponentBase
     /// </summary>
     private async Task GoTask(int taskIndex)
     {
-        ClearInput();
+        ClearConversation();
         CurrentTask = TaskList[taskIndex];
         // A task done before in this list still holds its answers; this run starts without them.
         CurrentTask.Answers.Clear();
