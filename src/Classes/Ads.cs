@@ -12,8 +12,8 @@ namespace DradeBex.Classes
         /// </summary>
         public Ads(string interStitialCode, int adPercentage)
         {
-            CrossMauiMTAdmob.Current.OnInterstitialLoaded += new EventHandler(Current_OnInterstitialLoaded);
-            CrossMauiMTAdmob.Current.OnInterstitialFailedToLoad += new EventHandler<MTEventArgs>(Current_OnInterstitialFailedToLoad);
+            CrossMauiMTAdmob.Current.OnInterstitialLoaded += Current_OnInterstitialLoaded;
+            CrossMauiMTAdmob.Current.OnInterstitialFailedToLoad += Current_OnInterstitialFailedToLoad;
             InterstitialCode = interStitialCode;
             AdPercentage = adPercentage;
         }

@@ -187,7 +187,7 @@ namespace DradeBex.Classes
 
         public static void SetupAds()
         {
-            CrossMauiMTAdmob.Current.OnInterstitialLoaded += Current_OnInterstitialLoaded; ;
+            CrossMauiMTAdmob.Current.OnInterstitialLoaded += Current_OnInterstitialLoaded;
             CrossMauiMTAdmob.Current.OnRewardedLoaded += Current_OnRewardedLoaded;
             CrossMauiMTAdmob.Current.OnUserEarnedReward += Current_OnUserEarnedReward;
         }

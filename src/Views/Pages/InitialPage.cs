@@ -27,7 +27,7 @@ namespace DradeBex.Views.Pages
         private IJSRuntime JSRuntime { get; set; }
 
         /// <summary>
-        /// Topic strings must match the cases handled in Index's OnInitialized, or the wrong tab
+        /// Topic strings must match the cases handled in Index's OnParametersSet, or the wrong tab
         /// opens.
         /// </summary>
         public void StartChat(string topic)

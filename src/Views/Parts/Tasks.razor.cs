@@ -265,8 +265,7 @@ public class Tasks : ComponentBase
             var rnd = new Random();
             // Next(1, 3) returns 1 or 2, so about half of replies open the rating popup unless
             // NeverShowAgain is set.
-            int num = rnd.Next(1, 3);
-            if (num == 1)
+            if (rnd.Next(1, 3) == 1)
             {
                 var options = new ModalOptions
                 {
